@@ -538,9 +538,9 @@ public class Levels : MonoBehaviour {
 		weeksUI.SetActive (true);
 
 		Prefs.instance.lastlvlWeek.val = -1;
-		Prefs.instance.grids_week_date [(int)week_date.DayOfWeek] = week_date;
 		int seconds = (int)g.time;
 		Prefs.instance.week_record [(int)week_date.DayOfWeek] = seconds;
+		Prefs.instance.grids_week_date [(int)week_date.DayOfWeek] = week_date;
 
 		if (week_date.DayOfWeek == System.DateTime.Now.DayOfWeek) {
 			PluginScript.Instance.submitAchievement (achievment_today_week_grid);

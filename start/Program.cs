@@ -97,6 +97,7 @@ public static class Host {
 			o.Append (t.name + ": " + t.text + "\n");
 		}
 		o.Append ("buttons: " + string.Join (" ", root.GetComponentsInChildren<Button> ().Where (b => b.enabled && b.interactable && !b.GetComponent<Cell> ()).Select (b => b.name)) + "\n");
+		o.Append ("sliders: " + string.Join (" ", root.GetComponentsInChildren<Slider> ().Where (b => b.interactable).Select (b => b.name + "=" + b.value)) + "\n");
 		var g = root.GetComponentsInChildren<game> ().FirstOrDefault ();
 		if (g && g.cells != null) {
 			for (int y = 0; y < g.sy; y++) {
