@@ -2,13 +2,11 @@
 using System;
 
 namespace UnityEngine {
-	public class Sprite : Object {
-		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return new Sprite(); }
-	}
+	public class Sprite : Object {}
 
 	public class Texture : Object {}
 
-	public enum TextureFormat { ARGB32 = 5, RGBA32 = 4 }
+	public enum TextureFormat { ARGB32 = 5 }
 
 	public sealed class Texture2D : Texture {
 		byte[] data;
