@@ -59,12 +59,16 @@ public class Cell : MonoBehaviour, ICell {
 			return;
 		}
 		var before = state_;
+		var after = (State)(((int)state_ + 1) % 3);
 		g.saveBack (this);
-		state = (State)(((int)state_ + 1) % 3);
+		// Told before the change: the daily gift resets the cell it had, which may be this one.
 		if (sound) {
-			SoundEventManager.I.Play (g.sfx_colors [(int)state_]);
+			g.callOnCellClicked (this, before, after);
+		}
+		state = after;
+		if (sound) {
+			SoundEventManager.I.Play (g.sfx_colors [(int)after]);
 			g.toComputeState (true);
-			g.callOnCellClicked (this, before, state_);
 			g.callOnChanged ();
 		}
 	}
