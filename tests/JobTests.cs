@@ -131,7 +131,8 @@ public class JobTests : Fixture {
 	[Fact]
 	public void QuitMidLevelResumesIt() {
 		LaunchPlayer ();
-		Do ("tap play", "tap 0,0", "tap hint", "wait 5", "tap 1,0");
+		Do ("tap play", "tap 0,0", "tap hint", "wait 5");
+		Do ("tap " + Free (Cell.State.White).name);
 		var b = Board ();
 		float t = G.time;
 		Restart ();
