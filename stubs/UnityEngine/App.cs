@@ -8,7 +8,6 @@ using System.Text;
 namespace UnityEngine {
 	public static class Debug {
 		public static void Log(object message) { Console.Error.WriteLine(message); }
-		public static void LogWarning(object message) { Console.Error.WriteLine("Warning: " + message); }
 		public static void LogError(object message) { Console.Error.WriteLine("Error: " + message); }
 		public static void LogException(Exception e) { Console.Error.WriteLine("Exception: " + e); }
 	}
@@ -17,7 +16,7 @@ namespace UnityEngine {
 		public static int touchCount { get { return 0; } }
 	}
 
-	public enum SystemLanguage { Chinese = 6, Dutch = 9, English = 10, French = 14, German = 15, Italian = 21, Japanese = 22, Portuguese = 28, Russian = 30, Spanish = 34, Unknown = 42 }
+	public enum SystemLanguage { English = 10, French = 14 }
 
 	public static class Application {
 		public static bool isPlaying { get { return true; } }

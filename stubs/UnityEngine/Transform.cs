@@ -13,8 +13,7 @@ namespace UnityEngine {
 
 		public Transform parent { get { return parent_; } }
 		// Local values are kept whichever way the parent is set.
-		public void SetParent(Transform p) { SetParent(p, true); }
-		public void SetParent(Transform p, bool worldPositionStays) {
+		public void SetParent(Transform p) {
 			if (parent_ == p) return;
 			if (parent_ != null) parent_.children.Remove(this);
 			else Engine.roots.Remove(go);
