@@ -10,7 +10,6 @@ using UnityEngine.Events;
 
 public static class Scene {
 	static UI ui;
-	static Dictionary<string, Sprite> sprites;
 	static List<ThemesConf> themes;
 	static string[] themeNames = { "Current", "Day", "Night", "day-clicked" };
 
@@ -18,7 +17,6 @@ public static class Scene {
 	/// Builds and activates the scene, then runs its first frame.
 	/// </summary>
 	public static GameObject Load() {
-		sprites = new Dictionary<string, Sprite> ();
 		themes = themeNames.Select (n => new ThemesConf { name = n, sprites = new List<SpriteConf> (), texts = new List<TextStyle> () }).ToList ();
 		var root = new GameObject ("Canvas", typeof(RectTransform));
 		root.SetActive (false);
@@ -523,17 +521,15 @@ public static class Scene {
 			return c;
 		}
 		float hue = Math.Abs (name.GetHashCode () % 360);
+		var sprite = new Sprite { name = name };
 		foreach (var th in themes) {
 			var s = ScriptableObject.CreateInstance<SpriteConf> ();
 			s.name = name;
-			if (!sprites.ContainsKey (name)) {
-				sprites [name] = new Sprite { name = name };
-			}
-			s.s = sprites [name];
+			s.s = sprite;
 			s.c = new ColorHsl { h = hue, s = .6f, l = th.name == "Night" ? .3f : (th.name == "day-clicked" ? .45f : .7f) }.getRGBColor ();
 			th.sprites.Add (s);
 		}
-		return themes [0].sprites.Find (x => x.name == name);
+		return themes [0].sprites [themes [0].sprites.Count - 1];
 	}
 
 	static TextStyle Style(string name) {
