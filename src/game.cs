@@ -197,6 +197,7 @@ public class game : MonoBehaviour {
 
 	public void cancelMoveBTN() {
 		cancelMove (true);
+		saveState (savestate);
 		updateSliderPosition ();
 	}
 
@@ -215,6 +216,7 @@ public class game : MonoBehaviour {
 	}
 	public void RedoMoveMoveBTN() {
 		RedoMove (true);
+		saveState (savestate);
 		updateSliderPosition ();
 	}
 
@@ -240,6 +242,7 @@ public class game : MonoBehaviour {
 			listRedo = new Stack<BackState> ();
 		}
 		GoToMove ((Mathf.RoundToInt(f)));
+		updateSliderPosition ();
 	}
 
 [achievment]
@@ -288,6 +291,7 @@ public string achievment_bar_zero;
 		}
 		toComputeState(true);
 		lastClick = Time.time;
+		saveState (savestate);
 		onChanged ();
 	}
 

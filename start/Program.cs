@@ -46,10 +46,15 @@ public static class Host {
 			}
 			var ab = b as AdvancedButton;
 			string said = ab && ab.ui && ab.ui.inAnim ? "busy: the tap was ignored\n" : "";
-			foreach (var h in b.GetComponents<IPointerDownHandler> ()) {
-				h.OnPointerDown (new PointerEventData ());
+			// As the engine's event system does, a handler's exception is logged and the game goes on.
+			try {
+				foreach (var h in b.GetComponents<IPointerDownHandler> ()) {
+					h.OnPointerDown (new PointerEventData ());
+				}
+				b.OnPointerClick (new PointerEventData ());
+			} catch (Exception e) {
+				Debug.LogException (e);
 			}
-			b.OnPointerClick (new PointerEventData ());
 			Engine.Run (.1f);
 			return said;
 		case "slide":

@@ -105,11 +105,10 @@ public static class Scene {
 		mark.g = g;
 		mark.slider = (RectTransform)history.transform;
 		mark.me = (RectTransform)Node ("bookmark", history.transform).transform;
-		mark.child = (RectTransform)Img ("bookmark_flag", mark.me, "icn_mark").transform;
+		mark.child = (RectTransform)Btn ("goto", mark.me.gameObject, "icn_mark", mark.GoTo).transform;
 		mark.clip_mark = Clip ("mark", .2f);
 		mark.clip_goto = Clip ("goto", .2f);
 		Btn ("mark", bar, null, mark.SetMark);
-		Btn ("goto", bar, null, mark.GoTo);
 		var hint = Counter ("hint", bar, prefs, "count_hint", g.hint);
 		var solution = Counter ("solution", bar, prefs, "count_see_solution", g.solve);
 		Btn ("reset", bar, null, levels.Reset);

@@ -67,12 +67,14 @@ public class JobTests : Fixture {
 		LaunchPlayer ();
 		Do ("tap play", "tap 0,0", "tap 0,0", "tap 1,0");
 		Assert.StartsWith ("2 1 .", Board () [0]);
+		Assert.StartsWith ("no button goto", Do ("tap goto"));
 		Do ("tap undo");
 		Assert.StartsWith ("2 . .", Board () [0]);
 		Do ("tap redo");
 		Assert.StartsWith ("2 1 .", Board () [0]);
 		Do ("slide history 1");
 		Assert.StartsWith ("1 . .", Board () [0]);
+		Assert.Contains (" redo ", Do ("show"));
 		Do ("tap mark", "slide history 3");
 		Assert.StartsWith ("2 1 .", Board () [0]);
 		Do ("tap goto");
@@ -132,7 +134,8 @@ public class JobTests : Fixture {
 	public void QuitMidLevelResumesIt() {
 		LaunchPlayer ();
 		Do ("tap play", "tap 0,0", "tap hint", "wait 5");
-		Do ("tap " + Free (Cell.State.White).name);
+		var c = "tap " + Free (Cell.State.White).name;
+		Do (c, c, "tap undo");
 		var b = Board ();
 		float t = G.time;
 		Restart ();
