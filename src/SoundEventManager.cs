@@ -14,7 +14,7 @@ public class RefAudioClip
 
 /// <summary>
 /// The AudioSource that plays one RefAudioClip. Its volume is the effects volume (the music
-/// volume when looping) times the clip's factor, globalMulVolume and the current fade.
+/// volume for RunMusic's clip) times the clip's factor, globalMulVolume and the current fade.
 /// </summary>
 public class AudioClipConfig
 {
@@ -34,7 +34,8 @@ public class AudioClipConfig
 	public void apply()
 	{
 		var p=Prefs.instance;
-		source.volume=(source.loop?p.volume_music.val:p.volume.val)*r.volume*mul*fade;
+		var m=RunMusic.instance;
+		source.volume=(m&&r==m.music?p.volume_music.val:p.volume.val)*r.volume*mul*fade;
 	}
 	/// <summary>
 	/// From game time start, fades up to full or down to silence (then stops) at one full volume
@@ -66,7 +67,7 @@ public class AudioClipConfig
 }
 
 /// <summary>
-/// Plays the game's sounds: effects at Prefs.volume, loops (the music) at Prefs.volume_music,
+/// Plays the game's sounds: effects at Prefs.volume, the music at Prefs.volume_music,
 /// following changes of both.
 /// </summary>
 public class SoundEventManager:MonoBehaviour

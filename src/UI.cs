@@ -16,7 +16,7 @@ public class UI : MonoBehaviour {
 
 	/// <summary>
 	/// Works on the screen opened last: its back button when it has one (pause in a game, quit
-	/// dialog at home), else it closes and the screen it came from shows again.
+	/// dialog at home), as a tap would when it is shown, else it closes and the screen it came from shows again.
 	/// </summary>
 	public void OnBackButton() {
 		Pan.opened.RemoveAll (p => !p);
@@ -25,7 +25,9 @@ public class UI : MonoBehaviour {
 		}
 		var top = Pan.opened [Pan.opened.Count - 1];
 		if (top.back) {
-			top.back.OnClick.Invoke ();
+			if (top.back.gameObject.activeInHierarchy && top.back.interactable) {
+				top.back.OnClick.Invoke ();
+			}
 			return;
 		}
 		var from = top.from;

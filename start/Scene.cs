@@ -146,7 +146,9 @@ public static class Scene {
 		levels.goodjob_gift_top = (RectTransform)Img ("gift_top", goodJob.transform, "icn_gift").transform;
 		var conf = Node ("confetti", goodJob.transform, false);
 		var confetti = Add<confetie> (conf);
-		confetti.confeties_model = (RectTransform)Img ("confetto", conf.transform, "confetto").transform;
+		var piece = Node ("confetto", conf.transform);
+		Add<Image> (piece);
+		confetti.confeties_model = (RectTransform)piece.transform;
 		confetti.len = 30;
 		confetti.target = levels.goodjob_gift_top;
 		confetti.size = new Vector2 (20, 30);
@@ -214,7 +216,7 @@ public static class Scene {
 		var settings = Panel ("settings_menu", top);
 		foreach (var n in new[] { "sound", "music" }) {
 			var sl = Add<Slider> (Node (n, settings.transform));
-			sl.value = 1;
+			sl.value = (n == "sound" ? prefs.volume : prefs.volume_music).val;
 			sl.onValueChanged.AddListener (n == "sound" ? (UnityAction<float>)prefs.setVolume : prefs.setVolumeMusic);
 		}
 		var notif = Btn ("notifications", settings);

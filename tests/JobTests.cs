@@ -41,6 +41,7 @@ public class JobTests : Fixture {
 	public void FirstLaunchTutorialThenFirstLevel() {
 		Launch ();
 		Assert.Contains ("tutorial_text", Do ("show"));
+		Assert.DoesNotContain ("pause_menu", Do ("pause", "show"));
 		Assert.Equal (4, Board ().Length);
 		Solve ();
 		Assert.Contains ("title: N°0", Do ("wait 4", "show"));
@@ -236,18 +237,23 @@ public class JobTests : Fixture {
 		Assert.Equal (.5f, Source ("music").volume);
 		Assert.Empty (LocalNotif.I.pending);
 		Assert.Contains ("signed_in: Signed in", s);
+		Restart ();
+		Assert.Contains ("sliders: sound=0.3 music=0.5", Do ("tap settings", "show"));
 		Assert.Contains ("tutorial_text", Do ("tap tutorial", "tap settings_home", "tap play", "show"));
 	}
 
 	[Fact]
 	public void MusicPlaysCellsSoundAndGoodJobPausesMusic() {
 		LaunchPlayer ();
+		Prefs.instance.volume.val = .3f;
+		Prefs.instance.volume_music.val = .6f;
 		Assert.True (Source ("music").isPlaying);
 		Do ("tap play", "tap 0,0");
 		Assert.True (Source ("white").isPlaying);
 		Solve ();
-		Do ("wait 3");
+		Do ("wait 4");
 		Assert.False (Source ("music").isPlaying);
+		Assert.Equal (.3f, Source ("newxp").volume);
 	}
 
 	[Fact]
@@ -328,6 +334,6 @@ public class JobTests : Fixture {
 		Solve ();
 		Assert.Null (Find<confetie> ());
 		Do ("wait 5");
-		Assert.NotNull (Find<confetie> ());
+		Assert.True (Find<confetie> ().GetComponentsInChildren<Image> ().Select (i => i.color).Distinct ().Count () > 1);
 	}
 }

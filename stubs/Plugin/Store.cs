@@ -10,7 +10,8 @@ namespace UnityEngine.Advertisements {
 
 public class VideoReward {
 	public static readonly VideoReward Instance = new VideoReward();
-	public bool ready = true;
+	// GAME_VIDEO=off: no video is ready.
+	public bool ready = Environment.GetEnvironmentVariable("GAME_VIDEO") != "off";
 
 	public bool IsReady() {
 		return ready;
