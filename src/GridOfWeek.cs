@@ -25,6 +25,8 @@ public class GridOfWeek : MonoBehaviour {
     public GameObject record_time;
     public string debug;
     public TranslatedString availablein;
+    DateTime d;
+    bool listening;
 
     /// <summary>
     /// index is this cell's position among its siblings; cell 0 is two days before today, so index
@@ -33,7 +35,7 @@ public class GridOfWeek : MonoBehaviour {
     void OnEnable() {
         index = new List<GridOfWeek>(this.transform.parent.GetComponentsInChildren<GridOfWeek>()).IndexOf(this);
 
-        DateTime d = DateTime.Today;
+        d = DateTime.Today;
         DateTime Today = d;
         DateTime Now = DateTime.Now;
         DateTimeFormatInfo dateTimeFormat = null;
@@ -65,8 +67,10 @@ public class GridOfWeek : MonoBehaviour {
             date_day.text = "" + d.Day;
             date_month.text = d.ToString("MMMM", dateTimeFormat);
             date_dayname.text = d.ToString("dddd", dateTimeFormat);
-            // Handlers are added on every enable and never removed, so repeated enables stack
-            // them.
+            // Handlers are added once; they use the date of the latest enable.
+            if (listening)
+                return;
+            listening = true;
             Prefs.instance.lastlvlWeek.onchange += delegate {
                 changeStatus(d);
             };

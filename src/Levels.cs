@@ -637,8 +637,8 @@ public class Levels : MonoBehaviour {
 			Prefs.instance.level_number.val = findLevel (lvlAfter);
 			int ex_experience_delta = Prefs.instance.experience_delta.val;
 			int ex_level = Prefs.instance.experience_lvl.val;
-			// Max(20, Min(5, ...)) always yields 20, so each win grants 20 XP.
-			Prefs.instance.experience_delta.val += Mathf.Max(20,Mathf.Min(5,10*(int)(Mathf.Sqrt(nwin)-g.usedHint)));
+			// The streak less the hints used, kept between 5 and 20 XP.
+			Prefs.instance.experience_delta.val += Mathf.Min(20,Mathf.Max(5,10*(int)(Mathf.Sqrt(nwin)-g.usedHint)));
 			int xpneed = this.experienceNeededFor(Prefs.instance.experience_lvl.val);
 			int ex_xpneed = xpneed;
 			// Carries overflow XP across several level-ups; needing 60 + 3*level XP, level 0 with

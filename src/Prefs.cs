@@ -336,8 +336,7 @@ public class Prefs
 		// bonus is not topped up.
 		if(a2.AddMinutes(-10)>(instance.EndShowMistakes()))
 			conditions[1]=true;
-		// Same count_hint check as the hint reward.
-		if(instance.count_hint.val<count_conditions)
+		if(instance.count_see_solution.val<count_conditions)
 			conditions[2]=true;
 
 		actions[0]=()=>{

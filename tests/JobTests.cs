@@ -59,8 +59,13 @@ public class JobTests : Fixture {
 		var s = Do ("wait 5", "show");
 		Assert.Contains ("screens: good_job", s);
 		Assert.Contains ("xp_level: 0\nxp_next_level: 1", s);
-		Assert.Equal (20f / 60, Find<Levels> ().filledgoodjob_avance.fillAmount, 3);
+		Assert.Equal (10f / 60, Find<Levels> ().filledgoodjob_avance.fillAmount, 3);
 		Assert.Contains ("title: N°367", Do ("tap next", "wait 2", "show"));
+		// A second win in a row with a hint: 10 * (int) (sqrt (2) - 1) is raised to 5.
+		Do ("tap hint", "wait 1");
+		Solve ();
+		Do ("wait 5");
+		Assert.Equal (15, Prefs.instance.experience_delta.val);
 	}
 
 	[Fact]
@@ -160,6 +165,10 @@ public class JobTests : Fixture {
 		Assert.Contains (UnityEngine.Object.FindObjectsOfType<Image> (), i => i.name == "day2_done");
 		Assert.Contains ("day2_time: 00:" + ((int)Find<Levels> ().g.time).ToString ("D2"), s);
 		Assert.Contains ("title: N°" + today.AddDays (1).DayOfYear + "\n", Do ("tap day3", "show"));
+		Do ("tap pause", "tap pause_home", "tap week", "tap week_home", "tap week");
+		PluginScript.Instance.events.Clear ();
+		Do ("tap day4_watch");
+		Assert.Equal ("NewGame/LevelDay_" + today.AddDays (2).DayOfYear.ToString ("D5"), Assert.Single (PluginScript.Instance.events).Substring (0, 22));
 	}
 
 	[Fact]

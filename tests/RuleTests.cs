@@ -218,11 +218,11 @@ public class RuleTests : Fixture {
 
 	[Fact]
 	public void ExperienceOverflowCarriesAcrossLevelUps() {
-		// 200 + 20 for the win, less 60, 63 and 66 for levels 0 to 2, leaves level 3 with 31.
+		// 200 + 10 for the win, less 60, 63 and 66 for levels 0 to 2, leaves level 3 with 21.
 		Launch (("tutoDone", 1), ("countGoodJob", 2), ("experience_delta", 200));
 		Do ("tap play", "wait 3");
 		Win ();
-		Assert.Equal ((3, 31), (Prefs.instance.experience_lvl.val, Prefs.instance.experience_delta.val));
+		Assert.Equal ((3, 21), (Prefs.instance.experience_lvl.val, Prefs.instance.experience_delta.val));
 		var o = Do ("wait 10", "show");
 		Assert.Contains ("xp_level: 3\n", o);
 		Assert.Contains ("xp_next_level: 4\n", o);
@@ -234,9 +234,9 @@ public class RuleTests : Fixture {
 
 	[Fact]
 	public void RewardOnlyFromThoseAllowed() {
-		Launch (("count_hint", 10));
+		Launch (("count_hint", 10), ("count_see_solution", 10));
 		var p = Prefs.instance;
-		// Hints and solutions are full at 10 hints; mistakes are full when they end after 1 h 50.
+		// Hints and solutions are full at 10 each; mistakes are full when they end after 1 h 50.
 		foreach (var end in new[] { 120, 115 }) {
 			p.time_show_mistakes_end.val = DateTime.Now.AddMinutes (end);
 			Assert.False (p.recompense ());
@@ -248,7 +248,13 @@ public class RuleTests : Fixture {
 			Assert.True (p.recompense ());
 			Near (now.AddHours (2), p.time_show_mistakes_end.val);
 		}
-		Assert.Equal ((10, 1), (p.count_hint.val, p.count_see_solution.val));
+		// With the others full, the one still under 10 is granted.
+		p.time_show_mistakes_end.val = DateTime.Now.AddMinutes (120);
+		p.count_see_solution.val = 9;
+		Assert.True (p.recompense ());
+		p.count_hint.val = 9;
+		Assert.True (p.recompense ());
+		Assert.Equal ((10, 10), (p.count_hint.val, p.count_see_solution.val));
 	}
 
 	[Fact]
