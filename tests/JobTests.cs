@@ -128,12 +128,16 @@ public class JobTests : Fixture {
 
 	[Fact]
 	public void SolutionGameOverRetryAndForfeit() {
-		Launch (("tutoDone", 1), ("countGoodJob", 2), ("level_number", 400), ("last_good_level_number", 380));
-		Assert.Contains ("game_over", Do ("tap play", "tap solution", "wait 2", "show"));
+		// Past ten wins, a quick win jumps ahead; the loss then goes halfway back to the last win.
+		Launch (("tutoDone", 1), ("countGoodJob", 20), ("level_number", 367));
+		Do ("tap play", "wait 3");
+		Solve ();
+		Assert.Contains ("title: N°380", Do ("wait 5", "tap next", "wait 2", "show"));
+		Assert.Contains ("game_over", Do ("tap solution", "wait 2", "show"));
 		Assert.Equal (0, Prefs.instance.count_see_solution.val);
-		Assert.Equal (390, Prefs.instance.level_number.val);
-		Assert.Contains ("title: N°400", Do ("wait 2", "tap gameover_retry", "wait 1", "show"));
-		Assert.Contains ("title: N°390", Do ("tap pause", "tap forfeit", "wait 2", "show"));
+		Assert.Equal (373, Prefs.instance.level_number.val);
+		Assert.Contains ("title: N°380", Do ("wait 2", "tap gameover_retry", "wait 1", "show"));
+		Assert.Contains ("title: N°373", Do ("tap pause", "tap forfeit", "wait 2", "show"));
 	}
 
 	[Fact]

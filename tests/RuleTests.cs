@@ -188,20 +188,18 @@ public class RuleTests : Fixture {
 
 	[Fact]
 	public void LevelMovesOnWinAndForfeitSkippingLoadedLevels() {
-		// Past 10 wins, every level after 367 is within 100 of the end: one step at a time.
-		// Won about 4 s after the start, a jump would be 53 / sqrt (4) / 10: 2 levels.
-		Launch (("tutoDone", 1), ("countGoodJob", 20), ("level_number", 367));
+		// Past 10 wins, within 100 of the end of the 700 levels: one step at a time.
+		// Won about 4 s after the start, a jump would be 99 / sqrt (4) / 10: 4 levels.
+		Launch (("tutoDone", 1), ("countGoodJob", 20), ("level_number", 601));
 		Do ("tap play");
 		Win ();
-		Assert.Equal (368, Level);
-		Prefs.instance.levelsLoaded [369] = true;
+		Assert.Equal (602, Level);
+		Prefs.instance.levelsLoaded [603] = true;
 		Do ("wait 8", "tap next", "wait 3");
 		Win ();
-		Assert.Equal (370, Level);
-		// In the first 10 wins too, on a level list made long enough for 367 to be far from its end.
+		Assert.Equal (604, Level);
+		// In the first 10 wins too, far from the end.
 		Launch (("tutoDone", 1), ("countGoodJob", 2), ("level_number", 367));
-		var l = Levels.instance.levels_stored.levels_phone;
-		l.AddRange (l.ToList ());
 		Do ("tap play", "wait 3");
 		Win ();
 		Assert.Equal (368, Level);
