@@ -16,7 +16,8 @@ public class UI : MonoBehaviour {
 
 	/// <summary>
 	/// Works on the screen opened last: its back button when it has one (pause in a game, quit
-	/// dialog at home), as a tap would when it is shown, else it closes and the screen it came from shows again.
+	/// dialog at home), as a tap would when it is shown, else it closes and the screen it came
+	/// from shows again.
 	/// </summary>
 	public void OnBackButton() {
 		Pan.opened.RemoveAll (p => !p);
