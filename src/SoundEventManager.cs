@@ -19,6 +19,7 @@ public class RefAudioClip
 public class AudioClipConfig
 {
 	public RefAudioClip r;
+	public bool music;
 	public AudioSource source;
 	float mul=1,fade=1,fadeSpeed,fadeStart;
 	public bool isPlaying{get{return source.isPlaying;}}
@@ -34,8 +35,7 @@ public class AudioClipConfig
 	public void apply()
 	{
 		var p=Prefs.instance;
-		var m=RunMusic.instance;
-		source.volume=(m&&r==m.music?p.volume_music.val:p.volume.val)*r.volume*mul*fade;
+		source.volume=(music?p.volume_music.val:p.volume.val)*r.volume*mul*fade;
 	}
 	/// <summary>
 	/// From game time start, fades up to full or down to silence (then stops) at one full volume
@@ -103,7 +103,8 @@ public class SoundEventManager:MonoBehaviour
 		AudioClipConfig c;
 		if(!cfgs.TryGetValue(r,out c))
 		{
-			c=new AudioClipConfig{r=r,source=gameObject.AddComponent<AudioSource>()};
+			var m=RunMusic.instance;
+			c=new AudioClipConfig{r=r,music=m&&r==m.music,source=gameObject.AddComponent<AudioSource>()};
 			c.source.clip=r.clip;
 			cfgs[r]=c;
 		}
