@@ -67,16 +67,13 @@ public class GridOfWeek : MonoBehaviour {
             date_day.text = "" + d.Day;
             date_month.text = d.ToString("MMMM", dateTimeFormat);
             date_dayname.text = d.ToString("dddd", dateTimeFormat);
-            // Handlers are added once; they use the date of the latest enable.
+            // While enabled, the status follows the week preferences.
+            Prefs.instance.lastlvlWeek.onchange += levelChanged;
+            Prefs.instance.grids_week_date.onchange += dateChanged;
+            // Button handlers are added once; they use the date of the latest enable.
             if (listening)
                 return;
             listening = true;
-            Prefs.instance.lastlvlWeek.onchange += delegate {
-                changeStatus(d);
-            };
-            Prefs.instance.grids_week_date.onchange += delegate {
-                changeStatus(d);
-            };
             buttonplay.onClick.AddListener(delegate {
                 Levels.instance.weeksUI.SetActive(false);
                 Levels.instance.loadWeekGame(d);
@@ -96,8 +93,23 @@ public class GridOfWeek : MonoBehaviour {
         }
     }
 
+    void OnDisable() {
+        Prefs.instance.lastlvlWeek.onchange -= levelChanged;
+        Prefs.instance.grids_week_date.onchange -= dateChanged;
+    }
+
+    void levelChanged(int n) {
+        changeStatus(d);
+    }
+
+    void dateChanged(DateTime date) {
+        changeStatus(d);
+    }
+
     void changeStatus(DateTime d) {
         DateTime Today = DateTime.Today;
+        // A countdown of the previous status is stopped.
+        StopAllCoroutines();
         status_done.SetActive(false);
         status_play.SetActive(false);
         status_wait_pass_video.SetActive(false);
@@ -136,8 +148,7 @@ public class GridOfWeek : MonoBehaviour {
             debug = "forward";
             status_wait_pass_video.SetActive(true);
          
-            // Future dates show a countdown; the coroutine is started again on every status
-            // change.
+            // Future dates show a countdown.
             StartCoroutine(statusDefile(d));
         } 
         if (status_wait_pass_video.activeSelf || status_play.activeSelf)

@@ -162,7 +162,13 @@ public class JobTests : Fixture {
 		Assert.Contains ("day0_day: " + today.AddDays (-2).Day + "\n", s);
 		Assert.Contains ("day6_day: " + today.AddDays (4).Day + "\n", s);
 		Assert.Contains ("title: N°" + today.DayOfYear + "\n", Do ("tap day2", "show"));
+		// The hidden week cells do not follow the moves.
+		var err = new StringWriter ();
+		var old = Console.Error;
+		Console.SetError (err);
 		Solve ();
+		Console.SetError (old);
+		Assert.DoesNotContain ("Error", err.ToString ());
 		s = Do ("wait 3", "show");
 		Assert.Contains ("screens: week", s);
 		Assert.DoesNotContain ("day2 ", s);
