@@ -61,14 +61,11 @@ public class Cell : MonoBehaviour, ICell {
 		var before = state_;
 		var after = (State)(((int)state_ + 1) % 3);
 		g.saveBack (this);
-		// Told before the change: the daily gift resets the cell it had, which may be this one.
-		if (sound) {
-			g.callOnCellClicked (this, before, after);
-		}
 		state = after;
 		if (sound) {
 			SoundEventManager.I.Play (g.sfx_colors [(int)after]);
 			g.toComputeState (true);
+			g.callOnCellClicked (this, before, after);
 			g.callOnChanged ();
 		}
 	}

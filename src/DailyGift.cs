@@ -102,11 +102,11 @@ public class DailyGift:MonoBehaviour  {
     }
 
     /// <summary>
-    /// Only one cell may be guessed at a time: the previously clicked cell is reset to Unknown
+    /// Only one cell may be guessed at a time: a previously clicked other cell is reset to Unknown
     /// before the new one is taken.
     /// </summary>
     void clickedCell(Cell cell,Cell.State before,Cell.State after) {
-        if (lastCell != null) {
+        if (lastCell != null && lastCell != cell) {
             lastCell.state = Cell.State.Unknown;
         }
         lastCell = cell;
