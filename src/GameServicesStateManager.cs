@@ -15,15 +15,25 @@ public class GameServicesStateManager : MonoBehaviour {
     public AdvancedButton btn_ongamecenter;
     public bool editor_test_signedin;
 
+    System.Action signedOut, signedIn;
+
     /// <summary>
-    /// Initial state comes from the current sign-in; later sign-in events update it. These handlers
-    /// are never removed.
+    /// Initial state comes from the current sign-in; later sign-in events update it until this is
+    /// destroyed.
     /// </summary>
     void Start() {
         set_state(AndroidPlugin.GameServices.isSignedIn());
-        CollectionEventManager.eventGameServices_onSignInFailed += delegate { set_state(false); };
-        CollectionEventManager.eventGameServices_onSignInCanceled += delegate { set_state(false); };
-        CollectionEventManager.eventGameServices_onSignInSucceeded += delegate { set_state(true); };
+        signedOut = delegate { set_state(false); };
+        signedIn = delegate { set_state(true); };
+        CollectionEventManager.eventGameServices_onSignInFailed += signedOut;
+        CollectionEventManager.eventGameServices_onSignInCanceled += signedOut;
+        CollectionEventManager.eventGameServices_onSignInSucceeded += signedIn;
+    }
+
+    void OnDestroy() {
+        CollectionEventManager.eventGameServices_onSignInFailed -= signedOut;
+        CollectionEventManager.eventGameServices_onSignInCanceled -= signedOut;
+        CollectionEventManager.eventGameServices_onSignInSucceeded -= signedIn;
     }
 
     /// <summary>

@@ -14,6 +14,10 @@ public class SpriteConfPlayerPrefBool:MonoBehaviour
 		preference.f.onchange+=changed;
 		changed(preference.f.val);
 	}
+	void OnDestroy()
+	{
+		preference.f.onchange-=changed;
+	}
 	void changed(bool v)
 	{
 		spriteConfApply.conf=v?ok:nok;

@@ -17,6 +17,10 @@ public class SpriteConfPlayerPrefEnum<E,Preference,Field>:MonoBehaviour
 		preference.f.onchange+=changed;
 		changed(preference.f.val);
 	}
+	void OnDestroy()
+	{
+		preference.f.onchange-=changed;
+	}
 	void changed(E v)
 	{
 		spriteConfApply.conf=v.Equals(value)?ok:nok;
