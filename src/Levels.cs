@@ -420,29 +420,32 @@ public class Levels : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Returns the nearest level not yet loaded. Indices at or below 367 start searching upward
-	/// from 367, skipping the daily-grid range.
+	/// Returns the nearest level not yet loaded, from 367 to the last level, skipping the
+	/// daily-grid range; the end of the search when all are loaded.
 	/// </summary>
 	private int findLevel(int index){
 		if (index <= 367) {
 			index = 367;
-			while (Prefs.instance.levelsLoaded [index]) {
+			while (index < levels_stored.Count-1 && Prefs.instance.levelsLoaded [index]) {
 				index++;
 			}
 			return index;
 		} else if (index >= levels_stored.Count-1) {
 			index = levels_stored.Count-1;
-			while (Prefs.instance.levelsLoaded [index]) {
+			while (index > 367 && Prefs.instance.levelsLoaded [index]) {
 				index--;
 			}
 			return index;
 		} else {
 			int index_m = index;
 			int index_p = index;
-			// Searches outward in both directions at once; the upper probe stops at the last level
-			// while the lower keeps going.
-			while (Prefs.instance.levelsLoaded [index_m] && Prefs.instance.levelsLoaded [index_p]) {
-				index_m--;
+			// Searches outward in both directions at once; each probe stops at its end of the
+			// regular levels.
+			while (Prefs.instance.levelsLoaded [index_m] && Prefs.instance.levelsLoaded [index_p]
+				&& (index_m > 367 || index_p < levels_stored.Count-1)) {
+				if (index_m > 367) {
+					index_m--;
+				}
 				if (index_p < levels_stored.Count-1) {
 					index_p++;
 				}
