@@ -38,8 +38,8 @@ public class MoveLeftRight3Sec:MonoBehaviour
 	{
 		if(!showm)return;
 		showm=false;
-		// Backdates st so the slide back starts at the mirrored progress instead of jumping.
-		st=Time.time-(5-gt);
+		// Backdates st so the slide back starts at the current offset, without a wait or a jump.
+		st=Time.time-4.5f-Mathf.Sqrt(1-gt)/5f;
 		setMove(gt);
 	}
 	

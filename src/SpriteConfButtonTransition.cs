@@ -23,17 +23,17 @@ public class SpriteConfButtonTransition
 		clickedTheme=Prefs.instance.findTheme("day-clicked");
 		Debug.Log("clickedTheme = "+clickedTheme);
 		btn=GetComponent<AdvancedButton>();
-		// GetComponentsInChildren already includes this object, so its own components are added a
-		// second time.
+		// GetComponentsInChildren already includes this object, so its own components are added
+		// only when missing.
 		spas=new List<SpriteConfApply>(GetComponentsInChildren<SpriteConfApply>());
 		{
 			var x=GetComponent<SpriteConfApply>();
-			if(x)spas.Add(x);
+			if(x&&!spas.Contains(x))spas.Add(x);
 		}
 		spts=new List<TextStyleApply>(GetComponentsInChildren<TextStyleApply>());
 		{
 			var x=GetComponent<TextStyleApply>();
-			if(x)spts.Add(x);
+			if(x&&!spts.Contains(x))spts.Add(x);
 		}
 		// Disables the button's built-in transition so it does not fight these colours.
 		btn.transition=Selectable.Transition.None;

@@ -103,8 +103,8 @@ public class introscreencacheditems : MonoBehaviour {
 			string fname = IntroScreenImageCacheManager.getFilename(url);
 			if(fname == string.Empty)
 				content = new byte[0];
-			FileStream fs = File.OpenRead(Application.persistentDataPath + "/imgcache/" + fname);
-			content = IntroScreenImageCacheManager.ReadFully(fs);
+			using(FileStream fs = File.OpenRead(Application.persistentDataPath + "/imgcache/" + fname))
+				content = IntroScreenImageCacheManager.ReadFully(fs);
 			
 			// The 200x200 size is a placeholder, since LoadImage resizes the texture to the
 			// decoded image.
@@ -115,10 +115,13 @@ public class introscreencacheditems : MonoBehaviour {
 			WWW _www = new WWW(url);
 			yield return _www;
 			if(string.IsNullOrEmpty(_www.error)){
-				content = _www.texture.EncodeToPNG();
+				// Each read of texture makes a new one, so it is read once.
+				Texture2D tex = _www.texture;
+				content = tex.EncodeToPNG();
 				IntroScreenImageCacheManager.saveImageCache(url, content);
-				act(_www.texture);
+				act(tex);
 			}
+			_www.Dispose();
 		}
 	}
 

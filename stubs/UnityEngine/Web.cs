@@ -59,6 +59,8 @@ namespace UnityEngine {
 			});
 		}
 
+		// The request holds nothing once done.
+		public void Dispose() {}
 		public bool isDone { get { return done; } }
 		public string error { get { return done ? err : null; } }
 		public byte[] bytes { get { return done ? data ?? new byte[0] : new byte[0]; } }
