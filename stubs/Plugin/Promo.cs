@@ -35,11 +35,9 @@ public static class IntroScreenImageCacheManager {
 		return File.Exists(dir + "/" + getFilename(url));
 	}
 	public static byte[] ReadFully(Stream s) {
-		using (s) {
-			var m = new MemoryStream();
-			s.CopyTo(m);
-			return m.ToArray();
-		}
+		var m = new MemoryStream();
+		s.CopyTo(m);
+		return m.ToArray();
 	}
 	public static void saveImageCache(string url, byte[] bytes) {
 		Directory.CreateDirectory(dir);
