@@ -694,10 +694,10 @@ public class Levels : MonoBehaviour {
 	/// </summary>
 	private IEnumerator anim(int ex_level,int ex_xp_delta,int ex_xp_needed,int level,int xp_delta,int xp_needed){
 		filledgoodjob_avance.fillAmount = 0;
-		filledgoodjob.fillAmount = (float)ex_xp_delta/(float)ex_xp_needed;
+		filledgoodjob.fillAmount = (float)ex_xp_delta/ex_xp_needed;
 		goodjob_current_level.text = "" + ex_level;
 		goodjob_next_level.text = "" + (ex_level+1);
-		filledgoodjob.fillAmount = (float)ex_xp_delta/(float)ex_xp_needed;
+		filledgoodjob.fillAmount = (float)ex_xp_delta/ex_xp_needed;
 		bool dejacadeau = filledgoodjob.fillAmount >= 0.5f;
 		goodjob_gift_top.localEulerAngles = new Vector3(0,0,dejacadeau ? maxAngleGift : 0);
 		yield return new WaitForSeconds (2f);
@@ -707,7 +707,7 @@ public class Levels : MonoBehaviour {
 			goodjob_next_level.text = "" + (i+1);
 			float startT = Time.time;
 			float endT = Time.time+1.0f;
-			IEnumerator ie = Prefs.Lerp (startT, endT, (float)ex_xp_delta / (float)ex_xp_needed, 1f, (t) => {
+			IEnumerator ie = Prefs.Lerp (startT, endT, (float)ex_xp_delta / ex_xp_needed, 1f, (t) => {
 				filledgoodjob_avance.fillAmount = t;
 			});
 			AudioClipConfig s = SoundEventManager.I.findcfg(sfx_newxp);
@@ -736,7 +736,7 @@ public class Levels : MonoBehaviour {
 		{
 			float startT = Time.time;
 			float endT = Time.time+1.0f;
-			IEnumerator ie = Prefs.Lerp (startT, endT, (float)ex_xp_delta / (float)xp_needed, (float)xp_delta / (float)xp_needed, (t) => {
+			IEnumerator ie = Prefs.Lerp (startT, endT, (float)ex_xp_delta / xp_needed, (float)xp_delta / xp_needed, (t) => {
 				filledgoodjob_avance.fillAmount = t;
 			});
 			AudioClipConfig s= SoundEventManager.I.findcfg(sfx_newxp);

@@ -23,7 +23,7 @@ public class Mark : MonoBehaviour {
 		child.gameObject.SetActive (position != -1);
 		// a is the mark's fraction along the history; with an empty history the bookmark is pinned
 		// to the left edge instead.
-		float a = (float)position/(float)(g.stackPosition + g.stackForwardPosition);
+		float a = (float)position/(g.stackPosition + g.stackForwardPosition);
 		const float width = 80;
 		const float left = 45-width/2;
 		const float right = 100-width/2;

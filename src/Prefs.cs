@@ -61,7 +61,7 @@ public class Prefs
 	public void OnShowMistakes()
 	{
 		// Two hours, in seconds.
-		OnShowMistakes((int)60*60*2);
+		OnShowMistakes(60*60*2);
 	}
 	public DateTime EndShowMistakes()
 	{

@@ -27,7 +27,7 @@ public static class Utils
 	{
 		get
 		{
-			float w=(float)Screen.width/Screen.dpi,h=(float)Screen.height/Screen.dpi;
+			float w=Screen.width/Screen.dpi,h=Screen.height/Screen.dpi;
 			return w*w+h*h>=7*7;
 		}
 	}

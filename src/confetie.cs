@@ -22,7 +22,7 @@ public class confetie : MonoBehaviour {
 		if ( r.gameObject.name == "Canvas")
 			return pos;
 		else
-			return canvasPos( r.parent, (Vector2)r.parent.InverseTransformPoint(r.TransformPoint(pos)));
+			return canvasPos( r.parent, r.parent.InverseTransformPoint(r.TransformPoint(pos)));
 	}
 	void OnEnable()
 	{
@@ -33,7 +33,7 @@ public class confetie : MonoBehaviour {
 			confeties[0] = confeties_model;
 			for (int i = 1;i < len;++i)
 			{
-				confeties[i] = (RectTransform)RectTransform.Instantiate(confeties_model);
+				confeties[i] = RectTransform.Instantiate(confeties_model);
 				confeties[i].SetParent(confeties_model.parent);
 				confeties[i].localPosition = Vector3.zero;
 			}

@@ -371,7 +371,7 @@ public string achievment_bar_zero;
 		}
 
 		if (!identifier.dontTrack) {
-            var y = (state == string.Empty ? (Action<CommonAnalytics.LevelIdentifier>)MyTracker.TrackNewGame : (Action<CommonAnalytics.LevelIdentifier>)MyTracker.TrackResumeGame);
+            var y = (state == string.Empty ? (Action<CommonAnalytics.LevelIdentifier>)MyTracker.TrackNewGame : MyTracker.TrackResumeGame);
 			y(identifier);
 		}
 		this.identifier = identifier;

@@ -19,7 +19,7 @@ public class imageFilledTimePref : MonoBehaviour {
 		int secondLeftTotal = (int)(DateTime.Now - countSince.f.val).TotalSeconds;
 		// A zero span makes the division give infinity or NaN before the clamp.
 		int totalInterval = (int)(countEnd.f.val - countSince.f.val).TotalSeconds;
-		img.fillAmount = Mathf.Clamp01(reverse?1f-(float)secondLeftTotal/(float)totalInterval:((float)secondLeftTotal/(float)totalInterval));
+		img.fillAmount = Mathf.Clamp01(reverse?1f-(float)secondLeftTotal/totalInterval:((float)secondLeftTotal/totalInterval));
 
 	}
 }
