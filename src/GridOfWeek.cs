@@ -36,8 +36,6 @@ public class GridOfWeek : MonoBehaviour {
         index = new List<GridOfWeek>(this.transform.parent.GetComponentsInChildren<GridOfWeek>()).IndexOf(this);
 
         d = DateTime.Today;
-        DateTime Today = d;
-        DateTime Now = DateTime.Now;
         DateTimeFormatInfo dateTimeFormat = null;
         // Takes the first culture whose English name starts with the system language name, for
         // month and day names; exceptions are skipped.

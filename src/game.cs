@@ -690,9 +690,8 @@ public string achievment_bar_zero;
 					continue;
 				}
 				List<int> li;
-				List<int> language = null;
 				bool step4 = forcedcolor (container, sx, sy, all_cells, n, all_cells [i], Cell.State.White, out li)
-					|| forcedcolor (container, sx, sy, all_cells, n, all_cells [i], Cell.State.Black, out language);
+					|| forcedcolor (container, sx, sy, all_cells, n, all_cells [i], Cell.State.Black, out li);
 				if (step4) {
 					computeState (container, sx, sy, true /*samenumber*/, true /*align3*/, true /*samelines*/);
 					cells [all_cells [i] % sx, all_cells [i] / sx].ask ();
