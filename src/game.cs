@@ -615,9 +615,9 @@ public string achievment_bar_zero;
 					continue;
 				}
 				List<int> li;
-				bool step4 = forcedcolor (cells, sx, sy, all_cells, n, all_cells [i], Cell.State.White, out li)
+				bool forced = forcedcolor (cells, sx, sy, all_cells, n, all_cells [i], Cell.State.White, out li)
 					|| forcedcolor (cells, sx, sy, all_cells, n, all_cells [i], Cell.State.Black, out li);
-				if (step4) {
+				if (forced) {
 					int ce = all_cells [i];
 					int ix = ce % sx;
 					int iy = ce / sx;
@@ -690,9 +690,9 @@ public string achievment_bar_zero;
 					continue;
 				}
 				List<int> li;
-				bool step4 = forcedcolor (container, sx, sy, all_cells, n, all_cells [i], Cell.State.White, out li)
+				bool forced = forcedcolor (container, sx, sy, all_cells, n, all_cells [i], Cell.State.White, out li)
 					|| forcedcolor (container, sx, sy, all_cells, n, all_cells [i], Cell.State.Black, out li);
-				if (step4) {
+				if (forced) {
 					computeState (container, sx, sy, true /*samenumber*/, true /*align3*/, true /*samelines*/);
 					cells [all_cells [i] % sx, all_cells [i] / sx].ask ();
 					Prefs.instance.countHelp.val += 1;
