@@ -125,7 +125,7 @@ public class DailyGift:MonoBehaviour  {
             bool savedokay = Prefs.instance.error_daily.val;
             Prefs.instance.time_gift_grid.val = DateTime.Now;
             // Opens a 120-minute wait before the next guess.
-            Prefs.instance.time_gift_grid_next.val = DateTime.Now.AddMinutes(120);
+            Prefs.instance.time_gift_grid_next.val = DateTime.Now.AddMinutes(Prefs.nminuts_gift_grid);
             g.locked = true;
             bool ok = (lastCell.state == lastCell.solution);
             // The correct value is revealed whether or not the guess was right.

@@ -94,7 +94,7 @@ public class Prefs
 	public void OnShowMistakes_video()
 	{
 		// The bonus is free while countGoodJob is 1 or less, so no video is offered.
-		if(countGoodJob.val<=1)
+		if(countGoodJob.val<=free_show_mistakes)
 			return;
 		if(!VideoReward.Instance.IsReady())
 		{
@@ -115,7 +115,7 @@ public class Prefs
 	{
 		get
 		{
-			return countGoodJob.val<=1 || DateTime.Now<time_show_mistakes_end.val;
+			return countGoodJob.val<=free_show_mistakes || DateTime.Now<time_show_mistakes_end.val;
 		}
 	}
 	public bool show_mistakes_warn
@@ -123,7 +123,7 @@ public class Prefs
 		get
 		{
 			// True in the last 5 minutes of a paid bonus.
-			return countGoodJob.val>1 && show_mistakes && System.DateTime.Now.AddMinutes(5)>=time_show_mistakes_end.val;
+			return countGoodJob.val>free_show_mistakes && show_mistakes && System.DateTime.Now.AddMinutes(5)>=time_show_mistakes_end.val;
 		}
 	}
 	public PlayerPreference level_number,last_good_level_number;

@@ -26,7 +26,7 @@ public class btnVideoShowMistakes : MonoBehaviour {
 	void checkStatusCounter( int countgoodjob ) {
 		// Before the second good job, and with no tutorial, the timer is replaced by the free
 		// label.
-		if ( countgoodjob <= 1 && !t ) {
+		if ( countgoodjob <= Prefs.free_show_mistakes && !t ) {
 			tv.text.text = free.str;
 			tv.enabled = false;
 			tv.text.font = freefont;
