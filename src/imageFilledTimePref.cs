@@ -16,10 +16,10 @@ public class imageFilledTimePref : MonoBehaviour {
 	/// 0.75 when reversed.
 	/// </summary>
 	void LateUpdate () {
-		int secondLeftTotal = (int)(DateTime.Now - countSince.f.val).TotalSeconds;
+		int secondElapsedTotal = (int)(DateTime.Now - countSince.f.val).TotalSeconds;
 		// A zero span makes the division give infinity or NaN before the clamp.
 		int totalInterval = (int)(countEnd.f.val - countSince.f.val).TotalSeconds;
-		img.fillAmount = Mathf.Clamp01(reverse?1f-(float)secondLeftTotal/totalInterval:((float)secondLeftTotal/totalInterval));
+		img.fillAmount = Mathf.Clamp01(reverse?1f-(float)secondElapsedTotal/totalInterval:((float)secondElapsedTotal/totalInterval));
 
 	}
 }
