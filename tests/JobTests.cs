@@ -7,7 +7,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// One test a job of the plan, each played through the start's commands on a fresh scene.
+/// One test for each of the game's jobs, each played through the start's commands on a fresh scene.
 /// </summary>
 public class JobTests : Fixture {
 	/// <summary>
