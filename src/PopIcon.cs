@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -18,7 +17,7 @@ public class PopIcon:MonoBehaviour
 	}
 	void Start()
 	{
-		child=new GameObject("shadow",new Type[]{typeof(RectTransform)});
+		child=new GameObject("shadow",typeof(RectTransform));
 		child.layer=gameObject.layer;
 		child.transform.SetParent(transform);
 		child.transform.localPosition=Vector3.zero;
